@@ -1,0 +1,5 @@
+public enum Faction
+{
+    Friendly,
+    Hostile
+}
