@@ -12,6 +12,9 @@ using Xunit;
 /// <summary>Drives the example's rink scene the way the example does.</summary>
 static class Game
 {
+    /// <summary>A place in the friendly half, away from the faceoff.</summary>
+    public static readonly Vector3 OwnCorner = new Vector3(-10, 0, -20);
+
     public static GManager M => GManager.Instance;
 
     public static PlayerControls Player => GameObject.FindObjectOfType<PlayerControls>();

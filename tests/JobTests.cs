@@ -6,8 +6,6 @@ using Xunit;
 /// <summary>One test a job of the game (shared/JOBS.md), in its order.</summary>
 public class JobTests
 {
-    private static readonly Vector3 OwnCorner = new Vector3(-10, 0, -20);
-
     [Fact]
     public void StartShowsMainMenuWithTeamsAtFaceoffAndPlayOpensModeSelect()
     {
@@ -102,7 +100,7 @@ public class JobTests
     {
         Game.KickOff();
         var player = Game.Player;
-        Game.Feed(player, OwnCorner);
+        Game.Feed(player, Game.OwnCorner);
         Assert.True(player.HasPuck);
 
         Game.Tap();
@@ -120,7 +118,7 @@ public class JobTests
     {
         Game.KickOff(3);
         var player = Game.Player;
-        Game.Feed(player, OwnCorner);
+        Game.Feed(player, Game.OwnCorner);
         Assert.Same(player.transform.Find("PuckPosition"), Game.Puck.parent);
         Engine.Run(0.5f);
         Assert.Equal(Game.Puck.parent.position, Game.Puck.position);
@@ -189,7 +187,7 @@ public class JobTests
     {
         Game.KickOff();
         var player = Game.Player;
-        Game.Feed(player, OwnCorner);
+        Game.Feed(player, Game.OwnCorner);
         var checker = Game.Team(false)[3];
         checker.transform.position = player.transform.position + new Vector3(1.6f, 0, 0);
         Engine.Frame();

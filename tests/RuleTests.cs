@@ -30,7 +30,7 @@ public class RuleTests
         Game.KickOff(3);
         Game.Shoot("EnemyGoal");
         Assert.True(Game.RunUntil(() => Game.M.GameInProgress, 6));
-        Game.Feed(Game.Player, new Vector3(-10, 0, -20));
+        Game.Feed(Game.Player, Game.OwnCorner);
         Engine.Run(2.5f);
         Game.Set(Game.M, "gameTime", 0.1f);
         Engine.Run(2);
@@ -50,7 +50,7 @@ public class RuleTests
         Assert.True(Game.RunUntil(() => Game.M.GameInProgress, 6));
 
         var player = Game.Player;
-        Game.Feed(player, new Vector3(-10, 0, -20));
+        Game.Feed(player, Game.OwnCorner);
         player.transform.rotation = Quaternion.LookRotation(new Vector3(0, 0, -1), Vector3.up);
         player.transform.position = GameObject.Find("EnemyGoal").transform.position + new Vector3(0, 0, 1.5f);
         Engine.Run(0.1f);
@@ -63,7 +63,7 @@ public class RuleTests
     {
         Game.KickOff();
         var player = Game.Player;
-        Game.Feed(player, new Vector3(-10, 0, -20));
+        Game.Feed(player, Game.OwnCorner);
         Game.Tap();
         Engine.Run(0.5f);
         Game.Tap();
@@ -77,7 +77,7 @@ public class RuleTests
         Game.KickOff();
         Game.M.ToggleVibration();
         var player = Game.Player;
-        Game.Feed(player, new Vector3(-10, 0, -20));
+        Game.Feed(player, Game.OwnCorner);
         Game.Team(false)[3].transform.position = player.transform.position + new Vector3(1.6f, 0, 0);
         Engine.Frame();
         Assert.False(player.HasPuck);
