@@ -92,7 +92,7 @@ public class AI : MonoBehaviour
                 // A unique target set from outside wins over the normal choice; otherwise a new
                 // target is picked only once per possession, since onceTarget is cleared whenever
                 // no team holds the puck.
-                if (uniqueTarget != target && uniqueTarget != origTarget) target = uniqueTarget;
+                if (uniqueTarget != null && uniqueTarget != target && uniqueTarget != origTarget) target = uniqueTarget;
                 else
                 {
                     if (!onceTarget)
@@ -224,13 +224,13 @@ public class AI : MonoBehaviour
     }    
 
     /// <summary>
-    /// After the short delay the check goes ahead only if this skater has not been halted in the
-    /// meantime.
+    /// After the short delay the check goes ahead only if neither this skater nor the player has
+    /// been halted in the meantime.
     /// </summary>
     IEnumerator AttackPlayer(GameObject other, PlayerControls pC)
     {
         yield return delay;
-        if (!halt)
+        if (!halt && !pC.HaltMove)
         {
             RepelRB(other);
             pC.HaltMove = true;
@@ -320,13 +320,13 @@ public class AI : MonoBehaviour
 
             // Slows the carrier only on the first pickup after a release, since Shoot resets
             // boostSpeed to maxSpeed. Example: boostSpeed 8, difficulty 1.5, speedReducer 1 gives
-            // maxSpeed 12, so boostSpeed here becomes 12 * 1.5 - 1 = 17.
+            // maxSpeed 12, so boostSpeed here becomes 12 - 1 = 11.
             if (boostSpeed == maxSpeed)
             {
-                if (faction.Equals(Faction.Hostile)) boostSpeed = (maxSpeed * GManager.Instance.Difficulty) - speedReducer;
+                if (faction.Equals(Faction.Hostile)) boostSpeed = maxSpeed - speedReducer;
                 else
                 {
-                    if (increasedVal) boostSpeed = (maxSpeed * GManager.Instance.Difficulty) - speedReducer;
+                    if (increasedVal) boostSpeed = maxSpeed - speedReducer;
                     else boostSpeed = maxSpeed - speedReducer;
                 }
             }

@@ -177,8 +177,9 @@ public class GManager : MonoBehaviour
             else
             {
                 // Cleared before the result coroutine starts so the timeout branch runs only once,
-                // not every frame.
+                // not every frame; play stops at once, as at the last goal in Arcade.
                 useTimer = false;
+                gameInProgress = false;
                 switch (gameMode)
                 {
                     case GameModes.GoalMaster:

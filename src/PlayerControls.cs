@@ -251,7 +251,7 @@ public class PlayerControls : MonoBehaviour
     private void OnCollisionEnter(Collision collision)
     {
         // Holding the puck lowers top speed by speedReducer. The equality check keeps repeated
-        // contacts from stacking the penalty, and a check-induced shoot restores it.
+        // contacts from stacking the penalty, and releasing the puck restores it.
         if (!halt && collision.gameObject.CompareTag("Puck"))
         {
             if (boostSpeed == maxSpeed)
@@ -359,6 +359,7 @@ public class PlayerControls : MonoBehaviour
 
             pukrb.isKinematic = false;
             pukrb.useGravity = true;
+            boostSpeed = maxSpeed;
 
             if (hitShoot)
             {
@@ -368,11 +369,11 @@ public class PlayerControls : MonoBehaviour
                 }
                 aSource.PlayOneShot(hitClip);
                 GManager.Instance.TeamHasPuck = 0;
-                boostSpeed = maxSpeed;
                 if (!halt)
                 {
-                    // On a check, the impulse goes to this skater's body, not the puck.
-                    rb.AddForce((puck.forward + Vector3.right) * force, ForceMode.Impulse);
+                    // A puck knocked loose by a check flies off sideways along world right as well
+                    // as forward.
+                    pukrb.AddForce((puck.forward + Vector3.right) * force, ForceMode.Impulse);
                 }
             }
             else

@@ -33,12 +33,12 @@ static class Game
     }
 
     /// <summary>Through the menus with the buttons, to the end of the countdown.</summary>
-    public static void KickOff(int mode = 1)
+    public static void KickOff(int mode = 1, int difficulty = 2)
     {
         Start();
         M.Play();
         M.SelectMode(mode);
-        M.SelectDifficulty(2);
+        M.SelectDifficulty(difficulty);
         M.HideInstructions();
         Engine.Run(2.8f);
     }

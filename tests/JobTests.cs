@@ -111,6 +111,13 @@ public class JobTests
         var velocity = Game.Puck.GetComponent<Rigidbody>().velocity;
         Assert.True(velocity.magnitude > 9);
         Assert.True(Vector3.Distance(velocity / velocity.magnitude, player.transform.forward) < 0.05f);
+
+        // The shot gives back the top speed that carrying the puck took: a long drag boosts again.
+        Input.held = true;
+        Engine.Frame();
+        Input.mousePosition = new Vector3(100, 250, 0);
+        Engine.Run(0.1f);
+        Assert.InRange(player.GetComponent<Rigidbody>().velocity.z, -4.15f, -3.85f);
     }
 
     [Fact]
@@ -153,6 +160,22 @@ public class JobTests
         Assert.InRange(Vector3.Distance(carrier.transform.position, goal.position), 12.5f, 13);
         var velocity = Game.Puck.GetComponent<Rigidbody>().velocity;
         Assert.True(Vector3.Distance(velocity / velocity.magnitude, (goal.position - Game.Puck.position) / Vector3.Distance(goal.position, Game.Puck.position)) < 0.1f);
+
+        // A hostile that takes the puck again after a release has its top speed of 8 * 1.6 cut
+        // by 1; a teammate with no unique target keeps a target meanwhile.
+        Game.KickOff(1, 4);
+        var hostileCarrier = Game.Team(false)[0];
+        Game.Feed(hostileCarrier, new Vector3(-12, 0, 20));
+        hostileCarrier.Shoot();
+        Engine.Frame();
+        Game.Puck.GetComponent<Rigidbody>().velocity = Vector3.zero;
+        Game.Feed(hostileCarrier, new Vector3(-12, 0, 20));
+        var mate = Game.Team(false)[1];
+        mate.UniqueTarget = null;
+        Engine.Run(0.1f);
+        Assert.Equal(2, Game.M.TeamHasPuck);
+        Assert.InRange(Game.Get<float>(hostileCarrier, "boostSpeed"), 11.79f, 11.81f);
+        Assert.NotNull(Target(mate));
     }
 
     [Fact]
@@ -204,6 +227,15 @@ public class JobTests
         Assert.True(carrier.HaltMove);
         Assert.Null(Game.Puck.parent);
         Assert.Equal(1, Handheld.vibrations);
+
+        // A hostile that stays against a player without the puck checks it once when the
+        // player's halt ends, however many delayed checks it rolled meanwhile.
+        Game.KickOff();
+        Game.Player.HaltMove = true;
+        var marker = Game.Team(false)[5];
+        marker.transform.position = Game.Player.transform.position + new Vector3(1.6f, 0, 0);
+        Engine.Run(0.6f);
+        Assert.Equal(1, Game.Model(marker).parameters["Hit"]);
     }
 
     [Fact]
