@@ -26,13 +26,10 @@ public class AI : MonoBehaviour
     private bool onceTarget;
 
     private bool once = true;
-    
-    float t = 0;
 
     private void Start()
     {
         aSource = GetComponent<AudioSource>();
-        float val = Random.value;
         float diffVal = 0;
         // Difficulty 1.5 or higher leaves only a 20 percent chance of a faster friendly skater,
         // otherwise 40 percent; hostile skaters always scale with difficulty.
@@ -42,7 +39,7 @@ public class AI : MonoBehaviour
         self = transform;
         puck = GameObject.FindGameObjectWithTag("Puck").transform;
         puckPos = self.Find("PuckPosition");
-        goal = GetComponent<AI>().Faction.Equals(Faction.Hostile) ? GameObject.Find("EnemyGoal").transform : GameObject.Find("PlayerGoal").transform;
+        goal = faction.Equals(Faction.Hostile) ? GameObject.Find("EnemyGoal").transform : GameObject.Find("PlayerGoal").transform;
         ikManager = GetComponentInChildren<IKManager>();
         anim = GetComponentInChildren<Animator>();
         rb = GetComponent<Rigidbody>();
@@ -250,7 +247,7 @@ public class AI : MonoBehaviour
                 // and not while this skater's hit animation is still running.
                 if (!otherAI.halt && !hitting)
                 {
-                    if (!this.Faction.Equals(otherAI.Faction) && !otherAI.halt)
+                    if (!this.Faction.Equals(otherAI.Faction))
                     {
                         otherAI.HaltMove = true;
                         RepelRB(other.gameObject);
@@ -261,10 +258,7 @@ public class AI : MonoBehaviour
             }
             else if (other.gameObject.CompareTag("Player")) 
             {
-                if
-                (
-                    this.Faction.Equals(Faction.Hostile) && !hitting
-                )
+                if (this.Faction.Equals(Faction.Hostile) && !hitting)
                 {
                     PlayerControls pC = other.GetComponent<PlayerControls>();
                     if (!pC.HaltMove)
@@ -278,10 +272,9 @@ public class AI : MonoBehaviour
                         }
                         else
                         {
-                            float val = Random.value;
                             // A player without the puck is checked after a delay 60 percent of the
                             // time, and at once otherwise.
-                            if (val <= 0.6f) StartCoroutine(AttackPlayer(other.gameObject, pC));
+                            if (Random.value <= 0.6f) StartCoroutine(AttackPlayer(other.gameObject, pC));
                             else if (!halt)
                             {
                                 RepelRB(other.gameObject);

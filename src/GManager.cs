@@ -103,7 +103,7 @@ public class GManager : MonoBehaviour
     {
         get
         {
-            // Instance requiered for the first time, we look for it
+            // Instance required for the first time, we look for it
             if (instance == null)
             {
                 // Lazy lookup is cached, so a second GManager in the scene is never chosen once
@@ -164,7 +164,7 @@ public class GManager : MonoBehaviour
         {
             if (!timeParent.activeSelf)
             {
-                timeParent.gameObject.SetActive(true);
+                timeParent.SetActive(true);
             }
 
             if (gameTime > 0)
@@ -204,7 +204,7 @@ public class GManager : MonoBehaviour
         {
             if (timeParent.activeSelf)
             {
-                timeParent.gameObject.SetActive(false);
+                timeParent.SetActive(false);
             }
         }
         // Possession time only accrues while the puck is parented to a skater; a loose puck adds
@@ -547,7 +547,7 @@ public class GManager : MonoBehaviour
     private void ChangeAnimState(int state, int team)
     {
         // team 2 means both teams; 1 is friendly plus the player, 0 is hostile only.
-        bool both = team == 2 ? true : false;
+        bool both = team == 2;
 
         if (both || team == 1)
         {
@@ -635,9 +635,9 @@ public class GManager : MonoBehaviour
     public Transform RandomTarget(Faction faction)
     {
         if (faction.Equals(Faction.Hostile))
-            return friendlyAi[UnityEngine.Random.Range(0, friendlyAi.Count)].transform;
+            return friendlyAi[Random.Range(0, friendlyAi.Count)].transform;
         else
-            return hostileAi[UnityEngine.Random.Range(0, hostileAi.Count)].transform;
+            return hostileAi[Random.Range(0, hostileAi.Count)].transform;
     }
     public int TeamHasPuck { get => teamHasPuck; set => teamHasPuck = value; }
     public void Play()

@@ -28,7 +28,7 @@ public class IKManager : MonoBehaviour
         {
             // Set the look target position, if one has been assigned
             anim.SetLookAtPosition(point.position);
-            // Set the look at weight - how close the look gets to the tagert
+            // Set the look at weight - how close the look gets to the target
             anim.SetLookAtWeight(1, 1, 1, 1, 1);
             // Enable the hand IK
             anim.SetIKPositionWeight(AvatarIKGoal.RightHand, 1);

@@ -259,11 +259,11 @@ public class PlayerControls : MonoBehaviour
 
             GManager.Instance.PossesionToggle(true);
             SetPuck(true);
-            Rigidbody puckrb = puck.GetComponent<Rigidbody>();
+            Rigidbody puckRb = puck.GetComponent<Rigidbody>();
             // The puck becomes kinematic and gravity-free so it rides its parent instead of
             // simulating.
-            puckrb.isKinematic = true;
-            puckrb.useGravity = false;
+            puckRb.isKinematic = true;
+            puckRb.useGravity = false;
             GManager.Instance.TeamHasPuck = 1;
         }
     }
@@ -292,19 +292,19 @@ public class PlayerControls : MonoBehaviour
     {
         if (other != null)
         {
-            var om = other.GetComponent<AI>();
+            var otherAI = other.GetComponent<AI>();
 
             // An already-stunned opponent is not checked again. It gets no second impulse and
             // drops no second puck.
-            if(!om.HaltMove)
+            if(!otherAI.HaltMove)
             {
                 aSource.PlayOneShot(hitOther);
                 // The impulse points along the opponent's backward facing.
                 other.GetComponent<Rigidbody>().AddForce(other.transform.forward * -10 * repelForce, ForceMode.Impulse);
                 handHockey.SetActive(true);
                 ikHockey.SetActive(false);
-                om.HaltMove = true;
-                om.Shoot(true);
+                otherAI.HaltMove = true;
+                otherAI.Shoot(true);
                 ikManager.IKActive = false;
                 anim.SetLayerWeight(1, 1);
                 anim.SetTrigger("Hit");
@@ -351,14 +351,14 @@ public class PlayerControls : MonoBehaviour
     {
         if (hasPuck)
         {
-            var pukrb = puck.GetComponent<Rigidbody>();
+            var puckRb = puck.GetComponent<Rigidbody>();
 
             // hitShoot means this skater was checked. The puck drops with concussionPuckForce and
             // possession is cleared.
             float force = hitShoot ? concussionPuckForce : shootForce;
 
-            pukrb.isKinematic = false;
-            pukrb.useGravity = true;
+            puckRb.isKinematic = false;
+            puckRb.useGravity = true;
             boostSpeed = maxSpeed;
 
             if (hitShoot)
@@ -373,14 +373,14 @@ public class PlayerControls : MonoBehaviour
                 {
                     // A puck knocked loose by a check flies off sideways along world right as well
                     // as forward.
-                    pukrb.AddForce((puck.forward + Vector3.right) * force, ForceMode.Impulse);
+                    puckRb.AddForce((puck.forward + Vector3.right) * force, ForceMode.Impulse);
                 }
             }
             else
             {
                 if (!halt)
                 {
-                    pukrb.AddForce(puck.forward * force, ForceMode.Impulse);
+                    puckRb.AddForce(puck.forward * force, ForceMode.Impulse);
                 }
             }
 

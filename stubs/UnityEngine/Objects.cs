@@ -57,7 +57,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
 
-        public GameObject gameObject => this;
 
         public bool activeSelf => active;
 
