@@ -3,8 +3,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-/// <summary>One test a job of the game (shared/JOBS.md), in its order.</summary>
-public class JobTests
+/// <summary>One test for each thing the game does, in the order of play.</summary>
+public class GameplayTests
 {
     [Fact]
     public void StartShowsMainMenuWithTeamsAtFaceoffAndPlayOpensModeSelect()
