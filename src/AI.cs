@@ -314,15 +314,7 @@ public class AI : MonoBehaviour
             // Slows the carrier only on the first pickup after a release, since Shoot resets
             // boostSpeed to maxSpeed. Example: boostSpeed 8, difficulty 1.5, speedReducer 1 gives
             // maxSpeed 12, so boostSpeed here becomes 12 - 1 = 11.
-            if (boostSpeed == maxSpeed)
-            {
-                if (faction.Equals(Faction.Hostile)) boostSpeed = maxSpeed - speedReducer;
-                else
-                {
-                    if (increasedVal) boostSpeed = maxSpeed - speedReducer;
-                    else boostSpeed = maxSpeed - speedReducer;
-                }
-            }
+            if (boostSpeed == maxSpeed) boostSpeed = maxSpeed - speedReducer;
 
             if (faction.Equals(Faction.Friendly))
             {

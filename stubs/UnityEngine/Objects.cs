@@ -57,7 +57,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
 
-
         public bool activeSelf => active;
 
         public bool activeInHierarchy => active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
